@@ -57,7 +57,7 @@ public class Board: MonoBehaviour
         grid.RemoveAt(rowIndex);
         for (int i = rowIndex - 1; i >= 0; i--) {
             foreach (GameObject cell in grid[i]) {
-                cell.transform.position = new Vector2(cell.transform.position.x, cell.transform.position.y - 32f);
+                cell.transform.position = new Vector2(cell.transform.position.x, cell.transform.position.y - cellSize);
             }
         }
         AddNewRow();

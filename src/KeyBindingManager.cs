@@ -7,7 +7,7 @@ public class KeyBindingManager : MonoBehaviour
 
     void Update()
     {
-        if (settings.isPaused) {
+        if (settings.isPaused && settings.flag) {
             foreach (KeyCode key in System.Enum.GetValues(typeof(KeyCode))){
                 if (Input.GetKeyDown(key)) {
                     if(key == KeyCode.Escape){

@@ -223,6 +223,8 @@ public class Jobs
         Start(blocked: true);
         game.Click(1);
         Assert.Equal((0f, game.settings.settings), (Time.timeScale, game.Active().panel));
+        Press(KeyCode.A); // no action chosen yet
+        Assert.Equal(KeyCode.Z, game.data.custom_key[0]);
         game.Click(3);
         Frames(1);
         Assert.StartsWith("> Left : LeftArrow", game.Active().buttons[3].GetComponent<TMP_Text>().text);
