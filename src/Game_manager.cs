@@ -57,7 +57,6 @@ public class Game_manager : MonoBehaviour
         Combo_Text.text = "";
         lines_Text.text = "";
         level_Text.text = "";
-        score_Text.text = "";
         Tetrimino_Spawner.SpawnPrefab(bag[0] ,new Vector2(0,0));
         grid = new List<List<char>>();
         for(int i = 0; i<height;i++){
@@ -89,13 +88,12 @@ public class Game_manager : MonoBehaviour
         
     }
     public void CheckAndClearLines(int tspin)
-    {   int tmp = 0;
-        tmp = 0;
+    {   int cleared = 0;
         for (int y = height - 1; y >= 0; y--)
         {
             if (IsRowFull(y))
             {
-                tmp++;
+                cleared++;
                 grid.RemoveAt(y);  
                 List<char> newRow = new List<char>();
                 for (int x = 0; x < width; x++) newRow.Add('_');
@@ -106,38 +104,37 @@ public class Game_manager : MonoBehaviour
             
                 
         }
-        lines += tmp;
+        lines += cleared;
         level = lines/10;
-        score += data.scoreTable[tmp + 5*tspin];
-        if(tmp > 0) combo++;
+        score += data.scoreTable[cleared + 5*tspin];
+        if(cleared > 0) combo++;
         else combo = 0;
-        Debug.Log("score:"+data.scoreTable[tmp + 5*tspin].ToString());
-        Debug.Log("tmp:"+tmp.ToString());
+        Debug.Log("score:"+data.scoreTable[cleared + 5*tspin].ToString());
+        Debug.Log("cleared:"+cleared.ToString());
 
-        bool B = true;
+        bool perfect_clear = true;
         for(int i = 0; i < width; i++){
-            if(grid[19][i]!='_')  B = false;
+            if(grid[height - 1][i]!='_')  perfect_clear = false;
         }
-        if(B){
+        if(perfect_clear){
             score+=data.scoreTable[15];
             Debug.Log("perfect clear");
             PC_Text.SetActive(true);
         }else PC_Text.SetActive(false);
 
         string text ="";
-        if((tspin > 0 && tmp >0) || tmp == 4){
+        if((tspin > 0 && cleared >0) || cleared == 4){
             B2B_Count++;
-        }else if(tmp > 0 && tspin==0 && tspin!=4){
+        }else if(cleared > 0 && tspin==0){
             B2B_Count = 0;
         }
         if(tspin > 0) text+="T-Spin\n";
         if(tspin > 1) text+="Mini\n";
-        text += line_dict[tmp];
+        text += line_dict[cleared];
         line_clear_Text[0].text = text;
         line_clear_Text[1].text = text;
         B2B_Text.text = B2B_Count > 1 ? "B2B x" + (B2B_Count-1).ToString() : "";
-        text = (tmp > 0 && combo > 1) ? (combo-1).ToString() + " Combo" : "";
-        Combo_Text.text = text;
+        Combo_Text.text = (cleared > 0 && combo > 1) ? (combo-1).ToString() + " Combo" : "";
     }
     bool IsRowFull(int row)
     {
