@@ -46,7 +46,7 @@ public class Check : MonoBehaviour
     public int t_spin_check(Vector2Int pos, int face){
 
         int corner_count = 0;
-        int corner2_count = 0;
+        int front_corner_count = 0;
 
         for(int y = 0; y < 4; y+=2){
             for(int x = 0; x < 4; x+=2){
@@ -58,12 +58,12 @@ public class Check : MonoBehaviour
 
         for(int i = 0; i < 2; i++){
             if(in_grid(pos.y+corners[(face+i)%4].y, pos.x + corners[(face+i)%4].x)){
-            if(game_Manager.grid[pos.y+corners[(face+i)%4].y][pos.x + corners[(face+i)%4].x] != '_') corner2_count++;
+            if(game_Manager.grid[pos.y+corners[(face+i)%4].y][pos.x + corners[(face+i)%4].x] != '_') front_corner_count++;
             }
         }
         Debug.Log("corner:"+corner_count.ToString());
-        Debug.Log("corner2:"+corner2_count.ToString());
+        Debug.Log("front corner:"+front_corner_count.ToString());
         
-        return corner_count < 3 ? 0 : 1 + (corner2_count > 1 ? 0 :1);
+        return corner_count < 3 ? 0 : 1 + (front_corner_count > 1 ? 0 :1);
     }
 }
