@@ -7,7 +7,7 @@ public class KeyBindingManager : MonoBehaviour
 
     void Update()
     {
-        if (settings.isPaused && settings.flag) {
+        if (settings.isPaused && settings.waitingForKey) {
             foreach (KeyCode key in System.Enum.GetValues(typeof(KeyCode))){
                 if (Input.GetKeyDown(key)) {
                     if(key == KeyCode.Escape){
@@ -20,7 +20,7 @@ public class KeyBindingManager : MonoBehaviour
                     Debug.Log("按下的鍵：" + key.ToString());
                     PlayerPrefs.SetString("custom_key", keyString);
                     PlayerPrefs.Save();
-                    settings.flag = false;
+                    settings.waitingForKey = false;
                     break;
                 }
             }

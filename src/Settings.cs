@@ -10,7 +10,7 @@ public class Settings : MonoBehaviour
     [SerializeField] private TMP_Text move_delay_Text;
     public bool isPaused = false;
     public int index = 0;
-    public bool flag = false;
+    public bool waitingForKey = false;
     string[] key_names = { "Rotate Left", "Rotate Right", "Hold", "Left", "Right", "Soft Drop", "Hard Drop" };
 
     void Start(){
@@ -18,13 +18,13 @@ public class Settings : MonoBehaviour
     }
     void Update(){
         for(int i = 0; i < key_Text.Count; i++){
-            key_Text[i].text = (flag && i == index ? "> " : "") + key_names[i] + " : " + data.custom_key[i].ToString();
+            key_Text[i].text = (waitingForKey && i == index ? "> " : "") + key_names[i] + " : " + data.custom_key[i].ToString();
         }
         move_delay_Text.text = "Move Delay : " + data.move_delay.ToString("0.00");
     }
     public void SelectKey(int i){
         index = i;
-        flag = true;
+        waitingForKey = true;
     }
     public void ChangeMoveDelay(float delta){
         data.move_delay = System.Math.Max(0f, data.move_delay + delta);
