@@ -1,4 +1,4 @@
-// The jobs of ../shared/GAME.md, played through the GamePlay scene as player/ builds it.
+// What the game does, played through the GamePlay scene as player/ builds it.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -53,7 +53,7 @@ public class Jobs
     static bool Lit(GameObject cell) => cell.GetComponent<SpriteRenderer>().color.a > 0;
 
     [Fact]
-    public void J1_StartShowsAnEmptyFieldAndTheFirstPieceOfABag()
+    public void StartShowsAnEmptyFieldAndTheFirstPieceOfABag()
     {
         Start();
         Assert.DoesNotContain(game.board.grid.SelectMany(r => r), Lit);
@@ -63,7 +63,7 @@ public class Jobs
     }
 
     [Fact]
-    public void J2_ArrowsMoveAColumnAndRepeatWhileHeld()
+    public void ArrowsMoveAColumnAndRepeatWhileHeld()
     {
         Start(6);
         Press(KeyCode.RightArrow);
@@ -73,7 +73,7 @@ public class Jobs
     }
 
     [Fact]
-    public void J3_SoftDropMovesARowAndRepeatsWhileHeld()
+    public void SoftDropMovesARowAndRepeatsWhileHeld()
     {
         Start(6);
         Frames(10, KeyCode.DownArrow);
@@ -81,7 +81,7 @@ public class Jobs
     }
 
     [Fact]
-    public void J4_HardDropLocksAtTheBottom()
+    public void HardDropLocksAtTheBottom()
     {
         Start(6);
         Press(KeyCode.Space);
@@ -90,7 +90,7 @@ public class Jobs
     }
 
     [Fact]
-    public void J5_TurnsOnItsOwnCopy()
+    public void TurnsOnItsOwnCopy()
     {
         Start(6);
         Press(KeyCode.X);
@@ -120,7 +120,7 @@ public class Jobs
     }
 
     [Fact]
-    public void J6_APieceFallsLocksAndEverySevenHoldAllKinds()
+    public void APieceFallsLocksAndEverySevenHoldAllKinds()
     {
         Start();
         int next = manager.bag[0];
@@ -145,7 +145,7 @@ public class Jobs
     [Theory]
     [InlineData("x_________", 100, false)]
     [InlineData("__________", 3600, true)]
-    public void J7_AFullRowClearsAndScores(string above, int score, bool perfect)
+    public void AFullRowClearsAndScores(string above, int score, bool perfect)
     {
         Start(0);
         Fill(19, "xxx____xxx");
@@ -161,7 +161,7 @@ public class Jobs
     [InlineData(KeyCode.X, 1200, "T-Spin\nDouble")]
     [InlineData(KeyCode.Z, 200, "T-Spin\nMini\nSingle")]
     [InlineData(KeyCode.None, 100, "Single")]
-    public void J8_ATurnedTScoresATSpin(KeyCode turn, int score, string text)
+    public void ATurnedTScoresATSpin(KeyCode turn, int score, string text)
     {
         Start(6);
         Fill(19, "xxxx_xxxxx");
@@ -176,7 +176,7 @@ public class Jobs
     }
 
     [Fact]
-    public void J9_HoldSwapsOnceUntilTheNextLock()
+    public void HoldSwapsOnceUntilTheNextLock()
     {
         Start();
         int first = piece.type;
@@ -192,7 +192,7 @@ public class Jobs
     }
 
     [Fact]
-    public void J10_ABlockedSpawnEndsTheGameAndKeepsTheBestScore()
+    public void ABlockedSpawnEndsTheGameAndKeepsTheBestScore()
     {
         Start();
         manager.score = 700;
@@ -207,7 +207,7 @@ public class Jobs
     }
 
     [Fact]
-    public void J11_RestartStartsANewGame()
+    public void RestartStartsANewGame()
     {
         Start(blocked: true);
         game.Click(0);
@@ -218,7 +218,7 @@ public class Jobs
     }
 
     [Fact]
-    public void J12_SettingsBindAKeyThatTheNextGameObeys()
+    public void SettingsBindAKeyThatTheNextGameObeys()
     {
         Start(blocked: true);
         game.Click(1);
@@ -241,7 +241,7 @@ public class Jobs
     }
 
     [Fact]
-    public void J13_MoveDelayIsSavedForTheNextGame()
+    public void MoveDelayIsSavedForTheNextGame()
     {
         Start(blocked: true);
         game.Click(1);
@@ -253,7 +253,7 @@ public class Jobs
     }
 
     [Fact]
-    public void J14_ExitEndsTheProgram()
+    public void ExitEndsTheProgram()
     {
         Start(blocked: true);
         game.Click(2);
